@@ -17,9 +17,7 @@ namespace RemoteLibrary
         {
             DateTime dateTime = DateTime.Now;
 
-            // "fff" is not a format for an int, so the millisecond part is printed with that text
-            // instead of the number.
-            return dateTime.ToString("d") + "_" + dateTime.Millisecond.ToString("fff");
+            return dateTime.ToString("d") + "_" + dateTime.ToString("fff");
         }
 
         /// <summary>
@@ -48,7 +46,7 @@ namespace RemoteLibrary
             try
             {
                 //Directory Path
-                var logfilePathName = DirPath + "\\log\\" + DateTime.Today.ToString("d") + ".txt";
+                var logfilePathName = DirPath + "\\Log\\" + DateTime.Today.ToString("yyyy-MM-dd") + ".txt";
                 var logDir = new DirectoryInfo(DirPath + "\\Log");
                 var logFile = new FileInfo(logfilePathName);
 
