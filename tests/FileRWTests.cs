@@ -48,6 +48,28 @@ namespace RemoteLibrary.Tests
         }
 
         [Fact]
+        public void DeleteFileOrFolderRemovesAFolderWithAllItHoldsAndAFile()
+        {
+            string root = TempFolder.Create();
+            string folder = Path.Combine(root, "폴더");
+            Directory.CreateDirectory(Path.Combine(folder, "sub"));
+            File.WriteAllText(Path.Combine(folder, "a.txt"), "a");
+            File.WriteAllText(Path.Combine(folder, "sub", "b.txt"), "b");
+            string file = Path.Combine(root, "single.txt");
+            File.WriteAllText(file, "c");
+            string kept = Path.Combine(root, "kept.txt");
+            File.WriteAllText(kept, "d");
+
+            FileRW.DeleteFileOrFolder(folder);
+            FileRW.DeleteFileOrFolder(file);
+            FileRW.DeleteFileOrFolder(Path.Combine(root, "missing"));
+
+            Assert.False(Directory.Exists(folder));
+            Assert.False(File.Exists(file));
+            Assert.True(File.Exists(kept));
+        }
+
+        [Fact]
         public void XmlFileKeepsTheEntriesAndABadFileGivesNull()
         {
             LogFile.DirPath = TempFolder.Create();
