@@ -246,29 +246,42 @@ namespace RemoteLibrary
             string subKeyPath = GetParsingData(registryInformation, out valueName, out section);
 
             object value = null;
-            // Unlike SetPolicySetting, an exception on this thread is not captured.
+            Exception error = null;
+            // As in SetPolicySetting, an exception on this thread is captured and rethrown here.
             System.Threading.Thread thread = new System.Threading.Thread(() =>
             {
-                var policyObject = new ComputerGroupPolicyObject();
-                using (var root = policyObject.GetRootRegistryKey(section))
+                try
                 {
-                    using (var key = root.OpenSubKey(subKeyPath, true))
+                    var policyObject = new ComputerGroupPolicyObject();
+                    using (var root = policyObject.GetRootRegistryKey(section))
                     {
-                        if (key == null)
+                        using (var key = root.OpenSubKey(subKeyPath, true))
                         {
-                            value = null;
-                        }
-                        else
-                        {
-                            value = key.GetValue(valueName);
+                            if (key == null)
+                            {
+                                value = null;
+                            }
+                            else
+                            {
+                                value = key.GetValue(valueName);
+                            }
                         }
                     }
+                }
+                catch (Exception ex)
+                {
+                    error = ex;
                 }
             });
 
             thread.SetApartmentState(System.Threading.ApartmentState.STA);
             thread.Start();
             thread.Join();
+
+            if (error != null)
+            {
+                throw error;
+            }
 
             return value;
         }
