@@ -201,13 +201,13 @@ namespace RemoteLibrary
                         }
                         else
                         {
-                            // A null settingValue deletes the value; a missing key means nothing
-                            // to delete.
+                            // A null settingValue deletes the value; a missing key or value means
+                            // nothing to delete.
                             using (var key = root.OpenSubKey(subKeyPath, true))
                             {
                                 if (key != null)
                                 {
-                                    key.DeleteValue(valueName);
+                                    key.DeleteValue(valueName, false);
                                 }
                             }
                         }
