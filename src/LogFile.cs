@@ -17,7 +17,7 @@ namespace RemoteLibrary
         {
             DateTime dateTime = DateTime.Now;
 
-            return dateTime.ToString("d") + "_" + dateTime.ToString("fff");
+            return dateTime.ToString("d") + "_" + dateTime.ToString("HH:mm:ss.fff");
         }
 
         /// <summary>

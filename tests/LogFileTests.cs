@@ -17,7 +17,7 @@ namespace RemoteLibrary.Tests
             string day = Path.Combine(LogFile.DirPath, "Log", DateTime.Today.ToString("yyyy-MM-dd") + ".txt");
             string[] lines = File.ReadAllLines(day);
             Assert.Equal(2, lines.Length);
-            string stamp = "^" + Regex.Escape(DateTime.Today.ToString("d")) + @"_\d{3}, ";
+            string stamp = "^" + Regex.Escape(DateTime.Today.ToString("d")) + @"_\d{2}:\d{2}:\d{2}\.\d{3}, ";
             Assert.Matches(stamp + "first$", lines[0]);
             Assert.Matches(stamp + "second$", lines[1]);
 
