@@ -32,6 +32,11 @@ namespace RemoteLibrary
             DateTime nowDateTime = DateTime.Now;
 
             var dir = new DirectoryInfo(DirPath + "\\Log");
+            if (!dir.Exists)
+            {
+                return;
+            }
+
             foreach (var logFile in dir.GetFiles().Where(f => logFileExtension.Contains(f.Extension.ToLower())).ToArray())
             {
                 if ((nowDateTime - logFile.LastWriteTime).TotalDays >= nDays)
