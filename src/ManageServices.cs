@@ -7,6 +7,8 @@ namespace RemoteLibrary
 {
     public class ManageServices
     {
+        private static readonly TimeSpan WaitTimeout = TimeSpan.FromSeconds(30);
+
         /// <summary>
         /// Stops each running service named in the comma-separated RestartingService setting;
         /// StartServices uses the same list.
@@ -124,9 +126,8 @@ namespace RemoteLibrary
             }
 
             service.Start();
-            // WaitForStatus has no timeout, so a service that never reaches Running blocks the
-            // caller.
-            service.WaitForStatus(ServiceControllerStatus.Running);
+            // A service that does not reach Running in time ends the wait with a TimeoutException.
+            service.WaitForStatus(ServiceControllerStatus.Running, WaitTimeout);
         }
 
         private static void StopService(string sServiceName)
@@ -138,7 +139,7 @@ namespace RemoteLibrary
             }
 
             service.Stop();
-            service.WaitForStatus(ServiceControllerStatus.Stopped);
+            service.WaitForStatus(ServiceControllerStatus.Stopped, WaitTimeout);
         }
     }
 }

@@ -59,10 +59,15 @@ namespace System.ServiceProcess
             SetStatus(ServiceControllerStatus.Stopped);
         }
 
-        public void WaitForStatus(ServiceControllerStatus desiredStatus)
+        public void WaitForStatus(ServiceControllerStatus desiredStatus, TimeSpan timeout)
         {
+            DateTime end = DateTime.UtcNow + timeout;
             while (Status != desiredStatus)
             {
+                if (DateTime.UtcNow >= end)
+                {
+                    throw new TimeoutException("Service " + ServiceName + " did not reach " + desiredStatus + " in time.");
+                }
                 Thread.Sleep(250);
             }
         }
