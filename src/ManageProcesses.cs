@@ -63,9 +63,16 @@ namespace RemoteLibrary
 
                 foreach (var process in processList)
                 {
-                    // Kill throws if the process has already exited or access is denied, stopping
-                    // the rest of the list.
-                    process.Kill();
+                    // Kill throws if the process has already exited or access is denied; that is
+                    // logged and the rest of the list is still killed.
+                    try
+                    {
+                        process.Kill();
+                    }
+                    catch (System.Exception ex)
+                    {
+                        ErrorLog.Logger.Write(ex.Message);
+                    }
                 }
             }
         }
