@@ -44,12 +44,12 @@ namespace RemoteLibrary
             // GUID pair.
             if (Instance.Save(true, true, gpoId, extensionId) != 0)
             {
-                throw new Exception(String.Concat("GPT.ini file update failed"));
+                throw new Exception("GPT.ini file update failed");
             }
 
             if (Instance.Save(false, true, gpoId, extensionId) != 0)
             {
-                throw new Exception(String.Concat("GPT file update failed"));
+                throw new Exception("GPT file update failed");
             }
         }
 
@@ -57,7 +57,7 @@ namespace RemoteLibrary
         {
             if (Instance.Delete() != 0)
             {
-                throw new Exception(String.Concat("Failed to delete an object from the repository"));
+                throw new Exception("Failed to delete an object from the repository");
             }
 
             // After Delete the instance is cleared, so any further call on this object throws.
