@@ -18,14 +18,14 @@ namespace RemoteLibrary
             string regPath = @"SYSTEM\CurrentControlSet\Control\Print\Monitors";
             string pregPath = @"SYSTEM\CurrentControlSet\Control\Print\Monitors";
             // Both lookups use the same path, so the second only repeats the first.
-            string ObNAme = InstalledApps.GetInstallPathDetail(regPath, keyName);
+            string installPath = InstalledApps.GetInstallPathDetail(regPath, keyName);
 
-            if (ObNAme == null)
+            if (installPath == null)
             {
-                ObNAme = InstalledApps.GetInstallPathDetail(pregPath, keyName);
+                installPath = InstalledApps.GetInstallPathDetail(pregPath, keyName);
             }
 
-            return ObNAme;
+            return installPath;
         }
 
         private static string GetInstallPathDetail(string regPath, string keyName)
