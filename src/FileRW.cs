@@ -41,18 +41,18 @@ namespace RemoteLibrary
                 if (File.Exists(filePath))
                 {
                     // 文字列を元の文字列に戻します
-                    string fileData2 = FileRW.FileRead(filePath);
+                    string readData = FileRW.FileRead(filePath);
                     // Split()メソッドは区切り文字で区切られた部分文字列を配列に格納して返します
-                    if (!fileData2.Split(',').Length.Equals(6))
+                    if (!readData.Split(',').Length.Equals(6))
                     {
-                        fileData2 = REGISTRY.EncryptDecrypt(fileData2);
+                        readData = REGISTRY.EncryptDecrypt(readData);
                     }
-                    var pdfFileData = fileData2.Split(',');
-                    fileName = pdfFileData[0];
-                    IntroducerPort = pdfFileData[1];
-                    ftpPath = pdfFileData[2];
-                    userID = pdfFileData[3];
-                    password = pdfFileData[4];
+                    var fields = readData.Split(',');
+                    fileName = fields[0];
+                    IntroducerPort = fields[1];
+                    ftpPath = fields[2];
+                    userID = fields[3];
+                    password = fields[4];
                 }
 
                 // 文字列を作ります
