@@ -36,7 +36,7 @@ namespace RemoteLibrary
             }
 
             // WM_CLOSE asks the window to close, so the application may still refuse or prompt.
-            User32.SendMessage((int)hWnd, (int)WM_CLOSE, (int)System.IntPtr.Zero, (int)System.IntPtr.Zero);
+            User32.SendMessage(hWnd, WM_CLOSE, System.IntPtr.Zero, System.IntPtr.Zero);
         }
     }
 }

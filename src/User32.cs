@@ -12,6 +12,6 @@ namespace RemoteLibrary
         public static extern IntPtr FindWindowByCaption(IntPtr zeroOnly, string lpWindowName);
 
         [DllImport("user32.dll")]
-        public static extern int SendMessage(int hWnd, int Msg, int wParam, int lParam);
+        public static extern IntPtr SendMessage(IntPtr hWnd, uint Msg, IntPtr wParam, IntPtr lParam);
     }
 }

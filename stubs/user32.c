@@ -1,6 +1,7 @@
 /* Stand-in for Windows' user32.dll, for running RemoteLibrary on Linux: FindWindow and
  * SendMessage's WM_CLOSE, which ManageWindows calls, on the X11 windows of the display that
  * DISPLAY names. */
+#include <stdint.h>
 #include <string.h>
 #include <X11/Xlib.h>
 
@@ -33,7 +34,7 @@ Window FindWindow(const char *className, const char *caption)
 }
 
 /* WM_CLOSE becomes X11's polite close, WM_DELETE_WINDOW, which the program may still refuse. */
-int SendMessage(int window, int message, int wParam, int lParam)
+intptr_t SendMessage(Window window, unsigned int message, intptr_t wParam, intptr_t lParam)
 {
     Display *display;
     if (message != WM_CLOSE || (display = XOpenDisplay(NULL)) == NULL)
@@ -41,7 +42,7 @@ int SendMessage(int window, int message, int wParam, int lParam)
     XEvent event;
     memset(&event, 0, sizeof event);
     event.xclient.type = ClientMessage;
-    event.xclient.window = (Window)(unsigned int)window;
+    event.xclient.window = window;
     event.xclient.message_type = XInternAtom(display, "WM_PROTOCOLS", False);
     event.xclient.format = 32;
     event.xclient.data.l[0] = XInternAtom(display, "WM_DELETE_WINDOW", False);
