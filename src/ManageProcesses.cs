@@ -36,7 +36,7 @@ namespace RemoteLibrary
         {
             if(System.Diagnostics.Process.GetProcesses().Any(c => c.ProcessName.Contains(sName)))
             {
-                return System.Diagnostics.Process.GetProcessesByName(sName).ToArray();
+                return System.Diagnostics.Process.GetProcessesByName(sName);
             }
             return null;
             
@@ -59,7 +59,7 @@ namespace RemoteLibrary
             }
             else
             {
-                System.Diagnostics.Process[] processList = System.Diagnostics.Process.GetProcessesByName(sProcessName).ToArray();
+                System.Diagnostics.Process[] processList = System.Diagnostics.Process.GetProcessesByName(sProcessName);
 
                 foreach (var process in processList)
                 {
