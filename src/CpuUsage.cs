@@ -87,7 +87,7 @@ namespace RemoteLibrary
                     //now, if the new system and proc times are 20 and 4, then cpuUsage is: finally 20% is the usage
                     //for new system times, the difference in 20 - 10 = 10.
                     //for new procTimes, the difference is 4 - 2 = 2.
-                    //hence, cpuUsage is (double_quote)the_proc_totals / the_system_total_times(doube_quote)
+                    //hence, cpuUsage is "the proc totals / the system total times"
                     if (sysTotal > 0)
                     {
                         // Example: system work grows by 10 ticks and process time by 2, giving
