@@ -337,7 +337,7 @@ namespace RemoteLibrary
         /// </summary>
         public static void InitiallizeGPOTable()
         {
-            if (!gpoInitialLoading)
+            if (!gpoTableLoaded)
             {
                 Dictionary<string, GPOMember> dicMemberLoaded = FileRW.ReadFromXmlFileEx(LogFile.DirPath + "\\GPOSaved.xml");
                 dicMember.Clear();// 기존 선언된 배열 초기화 & 메모리 배열 초기화 
@@ -347,25 +347,25 @@ namespace RemoteLibrary
                     // length as sCPIDs.
                     for (int i = 0; i < sCPIDs.Length; i++)
                     {
-                        var item1 = new GPOMember();
-                        item1.RegistryHive = HKeys[i];
+                        var gpoMember = new GPOMember();
+                        gpoMember.RegistryHive = HKeys[i];
 
 
                         // The path set is chosen by the OS bitness, not the process bitness.
                         if (Environment.Is64BitOperatingSystem)
-                            item1.RegistryPath = sPath64bit[i];
+                            gpoMember.RegistryPath = sPath64bit[i];
                         else
-                            item1.RegistryPath = sPath32bit[i];
+                            gpoMember.RegistryPath = sPath32bit[i];
 
 
-                        item1.ValueName = sNames[i];
-                        item1.ValueType = sTypes[i];
-                        item1.EnabledValue = sEnabled[i];
-                        item1.DisabledValue = sDisabled[i];
+                        gpoMember.ValueName = sNames[i];
+                        gpoMember.ValueType = sTypes[i];
+                        gpoMember.EnabledValue = sEnabled[i];
+                        gpoMember.DisabledValue = sDisabled[i];
 
                         // Duplicate IDs keep only the first entry.
                         if (!dicMember.ContainsKey(sCPIDs[i]))
-                            dicMember.Add(sCPIDs[i], item1);
+                            dicMember.Add(sCPIDs[i], gpoMember);
                     };
                     FileRW.WriteToXmlFileEx(LogFile.DirPath + "\\GPOSaved.xml", dicMember, false);
                 }
@@ -375,7 +375,7 @@ namespace RemoteLibrary
                 }
                 // Set after loading so a later call does not reload; not guarded for concurrent
                 // first calls.
-                gpoInitialLoading = true;
+                gpoTableLoaded = true;
             }
         }
         public static string[] sGroupMembers = { "Userconfig_Control Panel_CP_NoViewOnDrive",
@@ -410,7 +410,7 @@ namespace RemoteLibrary
                                  @"ffffffff",
                                  @"ffffffff"};
         public static Dictionary<string, GPOMember> dicMember = new Dictionary<string, GPOMember>();
-        private static bool gpoInitialLoading = false;
+        private static bool gpoTableLoaded = false;
 
     }
     public class GPOMember
